@@ -18,7 +18,7 @@ namespace langSwitcher
             DirectoryInfo di = fi.Directory.Parent;
             installPath = di.FullName;
 
-            StreamWriter sw = new StreamWriter(installPath+"\\install.log", true);
+            StreamWriter sw = new StreamWriter(Path.Combine(installPath, "install.log"), true);
             sw.WriteLine("-----------------------------------------");
 
             if (args.Length > 0)
@@ -85,7 +85,7 @@ namespace langSwitcher
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
             
-            if (File.Exists(installPath + "\\PartyPrint\\res\\supported_langs.xml"))
+            if (File.Exists(Path.Combine(installPath, "PartyPrint", "Res", "supported_langs.xml")))
             {
                 XmlNodeList langs;
                 XmlNode langNode;
@@ -93,13 +93,15 @@ namespace langSwitcher
 
                 if (lang.Equals("spanish")) langISO = "es-ES";
                 if (lang.Equals("english")) langISO = "en-US";
+                if (lang.Equals("turkish")) langISO = "tr-TR";
+                if (lang.Equals("armenian")) langISO = "hy-AM";
                 if (lang.Equals("french-ca")) langISO = "fr-CA";
                 if (lang.Equals("portuguese-br")) langISO = "pt-BR";
                 if (lang.Equals("italian")) langISO = "it-it";
                 if (lang.Equals("german")) langISO = "de-DE";
                 if (lang.Equals("russian")) langISO = "ru";
 
-                doc.Load(installPath + "\\PartyPrint\\Res\\supported_langs.xml");
+                doc.Load(Path.Combine(installPath, "PartyPrint", "Res", "supported_langs.xml"));
                 langs = doc.SelectNodes("/supported_langs/*");
 
                 foreach (XmlNode language in langs)
@@ -131,12 +133,12 @@ namespace langSwitcher
                     }
                 }
 
-                doc.Save(installPath + "\\PartyPrint\\Res\\supported_langs.xml");
+                doc.Save(Path.Combine(installPath, "PartyPrint", "Res", "supported_langs.xml"));
 
             }
             else
             {
-                StreamWriter sw = new StreamWriter(installPath + "\\install.log", true);
+                StreamWriter sw = new StreamWriter(Path.Combine(installPath, "install.log"), true);
                 sw.WriteLine(DateTime.Now.ToString() + " : The Party Prints supported_langs.xml file could not be found.");
                 sw.Close();
                 sw.Dispose();
@@ -146,7 +148,7 @@ namespace langSwitcher
         {
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
-            if (File.Exists(installPath + "\\Hot Folder\\res\\supported_langs.xml"))
+            if (File.Exists(Path.Combine(installPath, "Hot Folder", "Res", "supported_langs.xml")))
             {
                 XmlNodeList langs;
                 XmlNode langNode;
@@ -154,13 +156,15 @@ namespace langSwitcher
 
                 if (lang.Equals("spanish")) langISO = "es-ES";
                 if (lang.Equals("english")) langISO = "en-US";
+                if (lang.Equals("turkish")) langISO = "tr";
+                if (lang.Equals("armenian")) langISO = "hy";
                 if (lang.Equals("french-ca")) langISO = "fr-CA";
                 if (lang.Equals("portuguese-br")) langISO = "pt-BR";
                 if (lang.Equals("italian")) langISO = "it";
                 if (lang.Equals("german")) langISO = "de";
                 if (lang.Equals("russian")) langISO = "ru";
 
-                doc.Load(installPath + "\\Hot Folder\\Res\\supported_langs.xml");
+                doc.Load(Path.Combine(installPath, "Hot Folder", "Res", "supported_langs.xml"));
                 langs = doc.SelectNodes("/supported_langs/*");
 
                 foreach (XmlNode language in langs)
@@ -191,11 +195,11 @@ namespace langSwitcher
                         }
                     }
                 }
-                doc.Save(installPath + "\\Hot Folder\\Res\\supported_langs.xml");
+                doc.Save(Path.Combine(installPath, "Hot Folder", "Res", "supported_langs.xml"));
             }
             else
             {
-                StreamWriter sw = new StreamWriter(installPath + "\\install.log", true);
+                StreamWriter sw = new StreamWriter(Path.Combine(installPath, "install.log"), true);
                 sw.WriteLine(DateTime.Now.ToString() + " : The Hot Folder supported_langs.xml file could not be found.");
                 sw.Close();
                 sw.Dispose();
