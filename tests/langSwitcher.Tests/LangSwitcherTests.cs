@@ -65,6 +65,20 @@ namespace langSwitcher.Tests
         }
 
         [Fact]
+        public void SwitchesAnEntryWhoseIsoNameComesBeforeItsDefault()
+        {
+            string install = LayOutInstall();
+            foreach (string file in new[] { PartyPrint, HotFolder })
+            {
+                string path = Path.Combine(install, file);
+                File.WriteAllText(path, File.ReadAllText(path).Replace("<default>False</default><iso_name>ru</iso_name>", "<iso_name>ru</iso_name><default>False</default>"));
+            }
+            Run(install, "russian");
+            Assert.Equal(new[] { "ru/True" }, Defaults(install, PartyPrint));
+            Assert.Equal(new[] { "ru/True" }, Defaults(install, HotFolder));
+        }
+
+        [Fact]
         public void LogsEachRunInTheInstallFolder()
         {
             string install = LayOutInstall();

@@ -88,7 +88,7 @@ namespace langSwitcher
             if (File.Exists(Path.Combine(installPath, "PartyPrint", "Res", "supported_langs.xml")))
             {
                 XmlNodeList langs;
-                XmlNode langNode;
+                XmlNode langNode = null;
                 string langISO = "";
 
                 if (lang.Equals("spanish")) langISO = "es-ES";
@@ -108,7 +108,7 @@ namespace langSwitcher
                 {
                     foreach(XmlNode node in language)
                     {
-                        if (node.LocalName.ToString().Equals("default"))
+                        if (node.LocalName.ToString().Equals("default") && language != langNode)
                         {
                             node.InnerXml = "False";
                         };
@@ -151,7 +151,7 @@ namespace langSwitcher
             if (File.Exists(Path.Combine(installPath, "Hot Folder", "Res", "supported_langs.xml")))
             {
                 XmlNodeList langs;
-                XmlNode langNode;
+                XmlNode langNode = null;
                 string langISO = "";
 
                 if (lang.Equals("spanish")) langISO = "es-ES";
@@ -171,7 +171,7 @@ namespace langSwitcher
                 {
                     foreach (XmlNode node in language)
                     {
-                        if (node.LocalName.ToString().Equals("default"))
+                        if (node.LocalName.ToString().Equals("default") && language != langNode)
                         {
                             node.InnerXml = "False";
                         };
