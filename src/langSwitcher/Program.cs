@@ -108,11 +108,11 @@ namespace langSwitcher
                 {
                     foreach(XmlNode node in language)
                     {
-                        if (node.LocalName.ToString().Equals("default") && language != langNode)
+                        if (node.LocalName.Equals("default") && language != langNode)
                         {
                             node.InnerXml = "False";
                         };
-                        if (node.LocalName.ToString().Equals("iso_name"))
+                        if (node.LocalName.Equals("iso_name"))
                         {
                             if (node.InnerXml.Equals(langISO))
                             {
@@ -171,11 +171,11 @@ namespace langSwitcher
                 {
                     foreach (XmlNode node in language)
                     {
-                        if (node.LocalName.ToString().Equals("default") && language != langNode)
+                        if (node.LocalName.Equals("default") && language != langNode)
                         {
                             node.InnerXml = "False";
                         };
-                        if (node.LocalName.ToString().Equals("iso_name"))
+                        if (node.LocalName.Equals("iso_name"))
                         {
                             if (node.InnerXml.Equals(langISO))
                             {
